@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using RtUICtrlLib;
+using Microsoft.Win32;
+
+namespace Dragon
+{
+    /// <summary>
+    /// Interaction logic for AdvAlarmPage.xaml
+    /// </summary>
+    public partial class AdvAlarmPage : UserControl
+    {
+        private SystemInfo systemInfo;
+
+        public AdvAlarmPage(SystemInfo _systemInfo)
+        {
+            InitializeComponent();
+
+            systemInfo = _systemInfo;
+
+            // Setup paths
+            uiEGKUsrCtrl.ErrMsgFolder = systemInfo.ErrMsgFolder;
+
+            InitComponent();
+
+            // Load file
+            LoadFromFile();
+        }
+
+        private void InitComponent()
+        {
+            UiPingServer.Text = "www.google.com";
+            UiThreshold.Text = ((ushort)30).ToString();
+
+            if(systemInfo.IsEnableAdvAlarm == true)
+            {
+                UiThreshold.IsEnabled = true;
+                UiPingServer.IsEnabled = true;
+                bnApply.IsEnabled = true;
+                imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_on.png", UriKind.Relative));
+                uiEGKUsrCtrl.StartEKGRefresh();
+            }
+            else
+            {
+                UiThreshold.IsEnabled = false;
+                UiPingServer.IsEnabled = false;
+                bnApply.IsEnabled = false;
+                imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_off.png", UriKind.Relative));
+                uiEGKUsrCtrl.StopEGKRefresh();
+            }
+        }
+
+        private void bnApply_Click(object sender, RoutedEventArgs e)
+        {
+            uiEGKUsrCtrl.StopEGKRefresh();
+            uiEGKUsrCtrl.PingServer = UiPingServer.Text;
+            uiEGKUsrCtrl.maxValue = Convert.ToDouble(UiThreshold.Text);
+            uiEGKUsrCtrl.RemoveLine("PING");
+            uiEGKUsrCtrl.StartEKGRefresh();
+
+            Write2File();
+        }
+
+        private void Write2File()
+        {
+            using (StreamWriter outputFile = File.CreateText("AdvAlarm.bin"))
+            {
+                outputFile.WriteLine(uiEGKUsrCtrl.PingServer + ',' + uiEGKUsrCtrl.maxValue.ToString());
+                outputFile.Close();
+            }
+        }
+
+        private bool LoadFromFile()
+        {
+            bool ret = false;
+
+            try
+            {
+                using (StreamReader sr = new StreamReader("AdvAlarm.bin"))
+                {
+                    ret = true;
+                    String strLine;
+                    int Index = 0;
+
+                    // Read and display lines from the file until the end of the file is reached.
+                    while ((strLine = sr.ReadLine()) != null)
+                    {
+                        String[] strlist = strLine.Split(',');
+                        foreach (String n in strlist)
+                        {
+                            switch (Index)
+                            {
+                                // 0: Ping server
+                                // 1: maxValue
+                                case 0:
+                                    UiPingServer.Text = n;
+                                    uiEGKUsrCtrl.PingServer = UiPingServer.Text;
+                                    break;
+                                case 1:
+                                    UiThreshold.Text = n;
+                                    uiEGKUsrCtrl.maxValue = Convert.ToDouble(UiThreshold.Text);
+                                    break;
+                            }
+                            Index++;
+                        }
+                    }
+
+                    sr.Close();
+                }               
+            }
+            catch (Exception e)
+            {
+                ret = false;
+            }
+
+            return ret;
+        }
+
+        private void bnEnableAdvAlarm_Click(object sender, RoutedEventArgs e)
+        {
+            if (systemInfo.IsEnableAdvAlarm == false)
+            {
+                systemInfo.IsEnableAdvAlarm = true;
+                UiThreshold.IsEnabled = true;
+                UiPingServer.IsEnabled = true;
+                bnApply.IsEnabled = true;
+                bnOpenErrMsg.IsEnabled = false;
+                imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_on.png", UriKind.Relative));
+                uiEGKUsrCtrl.StartEKGRefresh();
+            }
+            else
+            {
+                systemInfo.IsEnableAdvAlarm = false;
+                UiThreshold.IsEnabled = false;
+                UiPingServer.IsEnabled = false;
+                bnApply.IsEnabled = false;
+                bnOpenErrMsg.IsEnabled = true;
+                imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_off.png", UriKind.Relative));
+                uiEGKUsrCtrl.StopEGKRefresh();
+            }
+        }
+
+        private void bnOpenErrMsg_Click(object sender, RoutedEventArgs e)
+        {
+            // Configure open file dialog box
+            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+            dlg.DefaultExt = ".Dindex"; // Default file extension
+            string strInitpath = uiEGKUsrCtrl.ErrMsgFolder;
+            dlg.InitialDirectory = strInitpath;
+            dlg.Filter = "Dragon Message Files (*.Dindex)|*.Dindex"; // Filter files by extension
+
+            // Show open file dialog box
+            Nullable<bool> result = dlg.ShowDialog();
+
+            // Process open file dialog box results 
+            if (result == true)
+            {
+                // Open document 
+                string filePath = dlg.FileName;
+                String PingMsgPath = "";
+                String SpeedMsgPath = "";
+               
+                try
+                {
+                    // Open the text file using a stream reader.
+                    using (StreamReader sr = new StreamReader(filePath))
+                    {
+                        String strLine;
+
+                        // Read and display lines from the file until the end of the file is reached.
+                        while ((strLine = sr.ReadLine()) != null)
+                        {
+                            String[] stringSeparators = new string[] { "," };
+                            String[] strlist = strLine.Split(stringSeparators, StringSplitOptions.None);
+
+                            uint ArrIndex = 0;
+                            foreach (String n in strlist)
+                            {
+                                switch (ArrIndex)
+                                {
+                                    // 0: Ping message file path
+                                    // 1: Speed message file path
+
+                                    // Ping message file path
+                                    case 0:
+                                        PingMsgPath = n;
+                                        break;
+                                    // Speed message file path
+                                    case 1:
+                                        SpeedMsgPath = n;
+                                        break;
+
+                                    default:
+                                        break;
+                                }
+                                ArrIndex++;
+                            }
+                        }
+                        // Close the file when we're done.
+                        sr.Close();
+
+                    }
+
+                    // Launch application to read
+                    if (!String.IsNullOrEmpty(PingMsgPath))
+                    {
+                        System.Diagnostics.Process.Start("notepad.exe", "\"" + PingMsgPath.Replace("\"", "") + "\"");
+                    }
+
+                    if (!String.IsNullOrEmpty(SpeedMsgPath))
+                    {
+                        System.Diagnostics.Process.Start("notepad.exe", "\"" + SpeedMsgPath.Replace("\"", "") + "\"");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Could not load the file - probably could not parse it.
+                    MessageBox.Show("The file could not be read:" + ex.Message, "ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            }
+        }
+
+
+    }
+}
