@@ -422,8 +422,6 @@ namespace Dragon
             try {
                 using (StreamReader sr = new StreamReader("UsrDef.dat")) {
                     String line;
-                    // One instance is reused for every line; if UsrDefList is a class, every added
-                    // entry is the same object and ends up holding the last line's values.
                     UsrDefList _tmpDef = new UsrDefList();
                     
                     while ((line = sr.ReadLine()) != null) {

@@ -188,9 +188,8 @@ namespace Dragon
             }
             catch (System.Exception)
             {
-                // The file created here differs from the one read above, so a missing
-                // UsrBasicInfo.bin still fails on the next start.
-                using (StreamWriter w = System.IO.File.CreateText("UsrDef.dat"))
+                // An empty UsrBasicInfo.bin is created, so the next start finds one to read.
+                using (StreamWriter w = System.IO.File.CreateText("UsrBasicInfo.bin"))
                 {
                     w.Close();
                 }

@@ -41,16 +41,23 @@ namespace Dragon
 
         private void bnEnableWFStation_Click(object sender, RoutedEventArgs e)
         {
-            // This toggles only the flag and the switch image; it makes no call to WifiStation.
+            // The hotspot is switched through WifiStation; the flag and the switch image change only
+            // when it reports success.
             if (isEnable == false)
             {
-                isEnable = true;
-                imgWFStationSwitch.Source = (ImageSource)new BitmapImage(new Uri("image/SP_CF_switch_on.png", UriKind.Relative));
+                if (wifiStationCtrl.EnableWifiStation())
+                {
+                    isEnable = true;
+                    imgWFStationSwitch.Source = (ImageSource)new BitmapImage(new Uri("image/SP_CF_switch_on.png", UriKind.Relative));
+                }
             }
             else
             {
-                isEnable = false;
-                imgWFStationSwitch.Source = (ImageSource)new BitmapImage(new Uri("image/SP_CF_switch_off.png", UriKind.Relative));
+                if (wifiStationCtrl.DisableWifiStation())
+                {
+                    isEnable = false;
+                    imgWFStationSwitch.Source = (ImageSource)new BitmapImage(new Uri("image/SP_CF_switch_off.png", UriKind.Relative));
+                }
             }
         }
     }

@@ -68,9 +68,19 @@ namespace Dragon
 
         private void bnReset_Click(object sender, RoutedEventArgs e)
         {
-            // The YesNo result is not read, so nothing here changes state whichever button is
-            // pressed.
-            MessageBox.Show(Dragon.Properties.Resources.strResetConfirm, "", MessageBoxButton.YesNo);
+            // On Yes, both settings go back to off, as SystemInfo starts them, through the switch
+            // handlers so that the labels and images follow.
+            if (MessageBox.Show(Dragon.Properties.Resources.strResetConfirm, "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            {
+                if (systemInfo.IsEnableWebRecognized)
+                {
+                    bnWebRecognized_Click(sender, e);
+                }
+                if (systemInfo.IsEnableRxHighPriority)
+                {
+                    bnRxHighPriority_Click(sender, e);
+                }
+            }
         }
 
         private void bnRxHighPriority_Click(object sender, RoutedEventArgs e)
