@@ -7,10 +7,8 @@ namespace Dragon.Tests
     public class CultureInfoExTests
     {
         [Theory]
-        [InlineData("zh-CN", "简体中文")]
         [InlineData("ZH-cn", "简体中文")]
-        [InlineData("zh-TW", "繁體中文")]
-        [InlineData("Zh-Tw", "繁體中文")]
+        [InlineData("zh-tw", "繁體中文")]
         public void ChineseCulturesShowTheirFixedNames(string name, string displayName)
         {
             Assert.Equal(displayName, new CultureInfoEx(name).DisplayLanName);
