@@ -13,7 +13,7 @@ namespace Dragon
     public partial class WifiStationPage : UserControl
     {
         /* Wifi Station 相關 Menber - START */
-        private bool isEnable;
+        private static bool isEnable; // one hotspot per program, shared by every page instance
         /* Wifi Station 相關 Menber - END */
 
         private SystemInfo systemInfo = null;
