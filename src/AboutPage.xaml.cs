@@ -94,7 +94,7 @@ namespace Dragon
 
             try
             {
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://ftp.dbupdates.example/DragonDB/DBVersion.dat");
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://" + Dragon.Properties.Settings.Default.DBUpdateServer + "/DragonDB/DBVersion.dat");
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential("FTP_USER", "FTP_PASSWORD");
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
@@ -137,7 +137,7 @@ namespace Dragon
 
             try
             {
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://ftp.dbupdates.example/DragonDB/DragonDB.zip");
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://" + Dragon.Properties.Settings.Default.DBUpdateServer + "/DragonDB/DragonDB.zip");
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential("FTP_USER", "FTP_PASSWORD");
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();

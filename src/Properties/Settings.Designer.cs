@@ -33,5 +33,17 @@ namespace Dragon.Properties {
                 this["DefaultCulture"] = value;
             }
         }
+
+        /// <summary>
+        ///   The database update server the About page asks, a host or host:port.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("ftp.dbupdates.example")]
+        public string DBUpdateServer {
+            get {
+                return ((string)(this["DBUpdateServer"]));
+            }
+        }
     }
 }
