@@ -57,9 +57,16 @@ namespace Dragon
 
         private void bnApply_Click(object sender, RoutedEventArgs e)
         {
+            double dThreshold;
+            // A threshold that is no number is not applied.
+            if (!Double.TryParse(UiThreshold.Text, out dThreshold))
+            {
+                return;
+            }
+
             uiEGKUsrCtrl.StopEGKRefresh();
             uiEGKUsrCtrl.PingServer = UiPingServer.Text;
-            uiEGKUsrCtrl.maxValue = Convert.ToDouble(UiThreshold.Text);
+            uiEGKUsrCtrl.maxValue = dThreshold;
             uiEGKUsrCtrl.RemoveLine("PING");
             uiEGKUsrCtrl.StartEKGRefresh();
 
@@ -70,7 +77,8 @@ namespace Dragon
         {
             using (StreamWriter outputFile = File.CreateText("AdvAlarm.bin"))
             {
-                outputFile.WriteLine(uiEGKUsrCtrl.PingServer + ',' + uiEGKUsrCtrl.maxValue.ToString());
+                // The threshold is kept in the invariant culture, so a decimal comma cannot split it.
+                outputFile.WriteLine(uiEGKUsrCtrl.PingServer + ',' + uiEGKUsrCtrl.maxValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 outputFile.Close();
             }
         }
@@ -102,8 +110,8 @@ namespace Dragon
                                     uiEGKUsrCtrl.PingServer = UiPingServer.Text;
                                     break;
                                 case 1:
-                                    UiThreshold.Text = n;
-                                    uiEGKUsrCtrl.maxValue = Convert.ToDouble(UiThreshold.Text);
+                                    uiEGKUsrCtrl.maxValue = Convert.ToDouble(n, System.Globalization.CultureInfo.InvariantCulture);
+                                    UiThreshold.Text = uiEGKUsrCtrl.maxValue.ToString();
                                     break;
                             }
                             Index++;

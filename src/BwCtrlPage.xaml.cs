@@ -52,7 +52,8 @@ namespace Dragon
             strUnit = "KBs";
 
             int factor = 0;
-            while (nSpeed > 1024)
+            // MBps is the largest unit that bnApply_Click reads back, so larger speeds stay in MBps.
+            while (nSpeed > 1024 && factor < 2)
             {
                 nSpeed = nSpeed / 1024;
                 factor++;
@@ -126,38 +127,46 @@ namespace Dragon
         {
             int nSetDNBW = 0;
             int nSetUPBW = 0;
+            double dDNBW;
+            double dUPBW;
+
+            // An empty box or one that is no number leaves the page open with nothing applied.
+            if (!Double.TryParse(txtDNBW.Text, out dDNBW) || !Double.TryParse(txtUPBW.Text, out dUPBW))
+            {
+                return;
+            }
 
             if(String.Compare(txDNUnit.Text, "MBps") == 0)
             {
-                // MBps -> kbps -> bps
-                nSetDNBW = Convert.ToInt32((Convert.ToDouble(txtDNBW.Text) * 1024) * 1024);
+                // MBps -> kbps -> bps; a speed past Int32.MaxValue bps is set as Int32.MaxValue
+                nSetDNBW = Convert.ToInt32(Math.Min((dDNBW * 1024) * 1024, Int32.MaxValue));
             }
             else if (String.Compare(txDNUnit.Text, "KBps") == 0)
             {
                 // kBps -> bps
-                nSetDNBW = Convert.ToInt32((Convert.ToDouble(txtDNBW.Text) * 1024));
+                nSetDNBW = Convert.ToInt32(Math.Min(dDNBW * 1024, Int32.MaxValue));
             }
             else if (String.Compare(txDNUnit.Text, "Bps") == 0)
             {
                 // Nothing
-                nSetDNBW = Convert.ToInt32((Convert.ToDouble(txtDNBW.Text) ));
+                nSetDNBW = Convert.ToInt32(Math.Min(dDNBW, Int32.MaxValue));
             }
             
             // UP
             if (String.Compare(txUPUnit.Text, "MBps") == 0)
             {
                 // MBps -> kbps -> bps
-                nSetUPBW = Convert.ToInt32((Convert.ToDouble(txtUPBW.Text) * 1024) * 1024);
+                nSetUPBW = Convert.ToInt32(Math.Min((dUPBW * 1024) * 1024, Int32.MaxValue));
             }
             else if (String.Compare(txUPUnit.Text, "KBps") == 0)
             {
                 // kBps -> bps
-                nSetUPBW = Convert.ToInt32((Convert.ToDouble(txtUPBW.Text) * 1024));
+                nSetUPBW = Convert.ToInt32(Math.Min(dUPBW * 1024, Int32.MaxValue));
             }
             else if (String.Compare(txUPUnit.Text, "Bps") == 0)
             {
                 // Nothing
-                nSetUPBW = Convert.ToInt32((Convert.ToDouble(txtUPBW.Text)));
+                nSetUPBW = Convert.ToInt32(Math.Min(dUPBW, Int32.MaxValue));
             }
 
 

@@ -36,7 +36,7 @@ namespace Dragon
             this.Dispatcher.Invoke(() =>
             {
                 API_GetTrafficUsage(ref ppnUP, ref ppnDN);
-                if (ppnUP > 800000)
+                if (ppnUP > 800000 && ppnUP >= ppnDN)
                 {
                     LineChart.maxValue = ppnUP + 100000;
                 }

@@ -223,12 +223,17 @@ namespace Dragon
             UIEnAdapterInfo(nCount);
             // The same buffers are used again on each pass; each adapter's values are turned into
             // strings right away, before the next call writes over them.
-            for (int i = 0; i < nCount; i++)
+            // Only the MAXADAPTER slots of the table can be read, whatever the count is.
+            for (int i = 0; i < nCount && i < MAXADAPTER; i++)
             {
 
-                // The bool result is not checked, so if the call fails the row shows whatever the
-                // buffers held before.
-                API_GetSpeciAdapInfo(AdapterBindingTable[i], ref adapterType, strIPAddr, strMACAddr, ref strSpeed, strLinkState, strDescription);
+                // An empty slot is not asked for, and a failed call leaves the row as it is rather
+                // than showing what the buffers held before.
+                if (AdapterBindingTable[i] == UNDEFINED ||
+                    !API_GetSpeciAdapInfo(AdapterBindingTable[i], ref adapterType, strIPAddr, strMACAddr, ref strSpeed, strLinkState, strDescription))
+                {
+                    continue;
+                }
                 SetUIAdapterInfoDetail(i, (ADAPTERTYPE)adapterType, strIPAddr.ToString(), strMACAddr.ToString(), strSpeed.ToString(), strLinkState.ToString(), strDescription.ToString());
 
             }
@@ -241,9 +246,9 @@ namespace Dragon
             Double dUPBandwidth = Convert.ToDouble(systemInfo.GetUPBandwidth());
 
             // Divides by 1024 while above 1024 and counts the steps, e.g. 3,500,000 -> 3417.97 ->
-            // 3.34 with count 2, giving "3.34 MBps". A count of 3 or more has no case, so the text
-            // is left as it was.
-            while (dDNBandwidth > 1024)
+            // 3.34 with count 2, giving "3.34 MBps". The count stops at 2, so larger values stay in
+            // MBps.
+            while (dDNBandwidth > 1024 && nBLevelCount < 2)
             {
                 dDNBandwidth = dDNBandwidth / 1024;
                 nBLevelCount++;
@@ -263,7 +268,7 @@ namespace Dragon
 
             nBLevelCount = 0;
             // Same scaling as for download; "f2" and "#0.00" both print two decimals.
-            while (dUPBandwidth > 1024)
+            while (dUPBandwidth > 1024 && nBLevelCount < 2)
             {
                 dUPBandwidth = dUPBandwidth / 1024;
                 nBLevelCount++;

@@ -369,9 +369,9 @@ namespace Dragon
         public int ReverseDLLAdapter2UI(int nAdapter)
         {
             int nRet = UNDEFINED;
-            // Only the first _nAdapterCount slots are searched, and a later match overwrites an
-            // earlier one, so with duplicates the highest index is returned.
-            for (int index = 0; index < _nAdapterCount; index++)
+            // Only the first _nAdapterCount slots, and no more than MAXADAPTER, are searched, and a
+            // later match overwrites an earlier one, so with duplicates the highest index is returned.
+            for (int index = 0; index < _nAdapterCount && index < MAXADAPTER; index++)
             {
                 if (AdapterBindingTable[index] == nAdapter)
                 {
@@ -474,9 +474,10 @@ namespace Dragon
 
         public void DragonClose()
         {
-            // User data is saved before the native runtime is shut down.
+            // User data is saved and the timer stopped before the native runtime is shut down.
             listAllProcess.Save2UsrDefDataBase();
             listAllProcess.Save2UsrGameFile();
+            SystemInfoTimer.Stop();
             UnInitRuntimeEnvironment();
         }
 

@@ -38,11 +38,15 @@ namespace Dragon
             { 
                 _adapterName = value;
                 txtAdpName.Text = _adapterName;
-                // Names longer than 40 characters get a smaller font; the size is never set back
-                // for a shorter name assigned later.
+                // Names longer than 40 characters get a smaller font; a shorter name assigned
+                // later gets the inherited size back.
                 if (_adapterName.Length>40)
                 {
                     txtAdpName.FontSize = 10;
+                }
+                else
+                {
+                    txtAdpName.ClearValue(TextBlock.FontSizeProperty);
                 }
             }
         }

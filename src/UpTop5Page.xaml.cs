@@ -43,6 +43,12 @@ namespace Dragon
             StringBuilder strMaxProcess = new StringBuilder(1024);
             int index = 0;
 
+            // Entries the native text leaves out keep an empty name.
+            for (int n = 0; n < maxProcess.Length; n++)
+            {
+                maxProcess[n].strProcessName = "";
+            }
+
             API_CalTop5Down(strMaxProcess, false);
 
             // The text is read as "path,bytes;path,bytes;...". Only the file name after the last
@@ -130,7 +136,7 @@ namespace Dragon
             // 60%, 30%, 10%, 0%, 0%, 0%.
             double TotalCalc = maxProcess[0].nSize + maxProcess[1].nSize + maxProcess[2].nSize + maxProcess[3].nSize + maxProcess[4].nSize + maxProcess[5].nSize;
             txtUpFirst.Text = maxProcess[0].strProcessName;
-            // An entry that never got a name has a null name, and reading its Length throws.
+            // An entry that never got a name has an empty name.
             if (maxProcess[0].strProcessName.Length > 12)
             {
                 txtUpFirst.FontSize = 12;

@@ -43,6 +43,12 @@ namespace Dragon
             StringBuilder strMaxProcess = new StringBuilder(1024);
             int i = 0;
 
+            // Slots the native text leaves out keep an empty name.
+            for (int n = 0; n < maxProcess.Length; n++)
+            {
+                maxProcess[n].strProcessName = "";
+            }
+
             API_CalTop5Down(strMaxProcess, true);
 
             string[] strArrData = strMaxProcess.ToString().Split(';');

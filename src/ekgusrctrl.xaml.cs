@@ -191,9 +191,9 @@ namespace Dragon
                 {
                     UInt32 nPingValue = Convert.ToUInt32(reply.RoundtripTime);
 
-                    // On the first ping, best and worst are both seeded with that reply, whatever
-                    // value they held before.
-                    if (nBestPingValue > nPingValue || nPingCount == 1)
+                    // On the first successful reply, best and worst are both seeded with it,
+                    // whatever value they held before.
+                    if (nBestPingValue > nPingValue || nPingCount - nTotalPingLost == 1)
                     {
                         nBestPingValue = nPingValue;
                         this.Dispatcher.Invoke(() =>
@@ -202,7 +202,7 @@ namespace Dragon
                         });
                     }
 
-                    if (nWorstPingValue < nPingValue || nPingCount == 1)
+                    if (nWorstPingValue < nPingValue || nPingCount - nTotalPingLost == 1)
                     {
                         nWorstPingValue = nPingValue;
                         this.Dispatcher.Invoke(() =>
@@ -509,7 +509,7 @@ namespace Dragon
 
         /// <summary>
         /// Clears the trace and resets the counters. Best and worst values are not cleared. They
-        /// are reseeded on the next successful reply because nPingCount restarts at 0.
+        /// are reseeded on the next successful reply because the ping counters restart at 0.
         /// </summary>
         public void RemoveLine(string _name = "PING")
         {

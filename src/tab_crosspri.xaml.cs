@@ -368,13 +368,14 @@ namespace Dragon
         }
 
         /// <summary>
-        /// Reverse lookup over the first _nAdapterCount slots. There is no break, so if an index
+        /// Reverse lookup over the first _nAdapterCount slots, at most MAXADAPTER (with zero
+        /// adapters the count stays RBQUANTITY_MAX). There is no break, so if an index
         /// appears twice the last slot wins. Returns RBSELECTION_MAX when nothing matches.
         /// </summary>
         private RtRadioButton.RBSelection ReverseAdapter2RButton(int nAdapter)
         {
             RtRadioButton.RBSelection rtSelection = RtRadioButton.RBSelection.RBSELECTION_MAX;
-            for (int i = 0; i < (int)_nAdapterCount; i++)
+            for (int i = 0; i < (int)_nAdapterCount && i < MAXADAPTER; i++)
             {
                 if (RButtonAdapterBinding[i] == nAdapter)
                 {
@@ -429,45 +430,45 @@ namespace Dragon
         }
 
         /// <summary>
-        /// Each row's selection is used directly as an index into the four-entry mapping, so it
-        /// must be 0 to 3. A row that maps to UNDEFINED is skipped, and that priority keeps its
-        /// previous binding in the DLL.
+        /// Each row's selection is used directly as an index into the four-entry mapping. A row
+        /// with no selection (RBSELECTION_MAX) or one that maps to UNDEFINED is skipped, and that
+        /// priority keeps its previous binding in the DLL.
         /// </summary>
         private void SetCRPriorityBindAdapter()
         {
             int nAdapterIndex = UNDEFINED;
             
-            nAdapterIndex = RButtonAdapterBinding[(int)RBPriority6.rtRBSelection];
+            nAdapterIndex = RBPriority6.rtRBSelection < RtRadioButton.RBSelection.RBSELECTION_MAX ? RButtonAdapterBinding[(int)RBPriority6.rtRBSelection] : UNDEFINED;
             if (nAdapterIndex != UNDEFINED)
             {
                 API_SetCRPriorityBindAdapter((int)ENUMPRIORITY.FIRSTPRIORITY, nAdapterIndex);
             }
 
-            nAdapterIndex = RButtonAdapterBinding[(int)RBPriority5.rtRBSelection];
+            nAdapterIndex = RBPriority5.rtRBSelection < RtRadioButton.RBSelection.RBSELECTION_MAX ? RButtonAdapterBinding[(int)RBPriority5.rtRBSelection] : UNDEFINED;
             if(nAdapterIndex != UNDEFINED)
             {
                 API_SetCRPriorityBindAdapter((int)ENUMPRIORITY.SECONDPRIORITY, nAdapterIndex);
             }
 
-            nAdapterIndex = RButtonAdapterBinding[(int)RBPriority4.rtRBSelection];
+            nAdapterIndex = RBPriority4.rtRBSelection < RtRadioButton.RBSelection.RBSELECTION_MAX ? RButtonAdapterBinding[(int)RBPriority4.rtRBSelection] : UNDEFINED;
             if (nAdapterIndex != UNDEFINED)
             {
                 API_SetCRPriorityBindAdapter((int)ENUMPRIORITY.THIRDPRIORITY, nAdapterIndex);
             }
 
-            nAdapterIndex = RButtonAdapterBinding[(int)RBPriority3.rtRBSelection];
+            nAdapterIndex = RBPriority3.rtRBSelection < RtRadioButton.RBSelection.RBSELECTION_MAX ? RButtonAdapterBinding[(int)RBPriority3.rtRBSelection] : UNDEFINED;
             if (nAdapterIndex != UNDEFINED)
             {
                 API_SetCRPriorityBindAdapter((int)ENUMPRIORITY.FOURTHPRIORITY, nAdapterIndex);
             }
 
-            nAdapterIndex = RButtonAdapterBinding[(int)RBPriority2.rtRBSelection];
+            nAdapterIndex = RBPriority2.rtRBSelection < RtRadioButton.RBSelection.RBSELECTION_MAX ? RButtonAdapterBinding[(int)RBPriority2.rtRBSelection] : UNDEFINED;
             if (nAdapterIndex != UNDEFINED)
             {
                 API_SetCRPriorityBindAdapter((int)ENUMPRIORITY.FIFTHPRIORITY, nAdapterIndex);
             }
 
-            nAdapterIndex = RButtonAdapterBinding[(int)RBPriority1.rtRBSelection];
+            nAdapterIndex = RBPriority1.rtRBSelection < RtRadioButton.RBSelection.RBSELECTION_MAX ? RButtonAdapterBinding[(int)RBPriority1.rtRBSelection] : UNDEFINED;
             if (nAdapterIndex != UNDEFINED)
             {
                 API_SetCRPriorityBindAdapter((int)ENUMPRIORITY.LOWESTPRIORITY, nAdapterIndex);
