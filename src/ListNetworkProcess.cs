@@ -144,10 +144,12 @@ namespace Dragon
                         {
                             if (index == 0)
                             {
-                                // A non-numeric field throws here and ends the whole read in the
-                                // catch below; entries already read stay in their lists.
-                                modeTypeInt = Convert.ToInt32(str);
-                                pInfo.modeType = (ModeType)modeTypeInt;
+                                // A non-numeric mode leaves UNKNOW_TYPE, so that line is dropped
+                                // below and the lines after it are still read.
+                                if (Int32.TryParse(str, out modeTypeInt))
+                                {
+                                    pInfo.modeType = (ModeType)modeTypeInt;
+                                }
                             }
                             else if (index == 1)
                             {
@@ -155,8 +157,11 @@ namespace Dragon
                             }
                             else if(index == 2)
                             {
-                                priorityInt = Convert.ToInt32(str);
-                                pInfo.priority = (Priority)priorityInt;
+                                // A non-numeric priority keeps the default.
+                                if (Int32.TryParse(str, out priorityInt))
+                                {
+                                    pInfo.priority = (Priority)priorityInt;
+                                }
                             }
                             index++;
                         }
@@ -994,6 +999,8 @@ namespace Dragon
                 {
                     systemInfo.Add2UsrGameList(processItem);
                     UIListProcessList.RemoveAt(i);
+                    // The next row has moved into index i.
+                    i--;
                 }
             }
         }
@@ -1012,10 +1019,18 @@ namespace Dragon
                 return;
             }
 
-            // Throws if the process exits between the two calls.
-            Process process = Process.GetProcessById((int)nCurWindowProcId);
-
-            string ActiveProcessName = process.ProcessName.ToString() + ".exe";
+            Process process;
+            string ActiveProcessName;
+            try
+            {
+                process = Process.GetProcessById((int)nCurWindowProcId);
+                ActiveProcessName = process.ProcessName.ToString() + ".exe";
+            }
+            catch (Exception)
+            {
+                // The process exited between the two calls; the next tick asks again.
+                return;
+            }
 
             AppDomain app = AppDomain.CurrentDomain;
             
@@ -1024,6 +1039,7 @@ namespace Dragon
             if (string.Compare(ActiveProcessName, app.FriendlyName, true) == 0)
             {
                 CurrentProcess = ActiveProcessName;
+                process.Dispose();
                 return;
             }
             else if (string.Compare(ActiveProcessName, "ApplicationFrameHost.exe") == 0)
@@ -1037,6 +1053,7 @@ namespace Dragon
                 }
 
             }
+            process.Dispose();
 
 
             // Mode is reevaluated only when the foreground process name changes, ignoring case.

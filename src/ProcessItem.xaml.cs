@@ -123,8 +123,10 @@ namespace Dragon
                 try
                 {
                     System.IO.Directory.CreateDirectory(System.IO.Directory.GetCurrentDirectory().ToString() + "\\noci\\");
-                    System.Net.WebClient client = new System.Net.WebClient();
-                    client.DownloadFile(pstrICONaddr.ToString(), strTestPath);
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                    {
+                        client.DownloadFile(pstrICONaddr.ToString(), strTestPath);
+                    }
                     imgProcess.Source = new BitmapImage(new Uri(strTestPath));
                 }
                 catch (Exception e)
@@ -320,9 +322,15 @@ namespace Dragon
                         recGroup.Fill = (Brush)converter.ConvertFrom("#4A4D4A");
                         imgGroup.Source = new BitmapImage(new Uri("image/group_none.png", UriKind.Relative));
                         break;
-                    // These two modes leave the group colour and icon unchanged when restored.
                     case ModeType.USRSTREAM_TYPE:
+                        bnGroup.Visibility = Visibility.Visible;
+                        recGroup.Fill = (Brush)converter.ConvertFrom("#00E074");
+                        imgGroup.Source = new BitmapImage(new Uri("image/group_stream_selected.png", UriKind.Relative));
+                        break;
                     case ModeType.USRBROWSER_TYPE:
+                        bnGroup.Visibility = Visibility.Visible;
+                        recGroup.Fill = (Brush)converter.ConvertFrom("#E773F2");
+                        imgGroup.Source = new BitmapImage(new Uri("image/group_web_selected.png", UriKind.Relative));
                         break;
                 }
             }
@@ -640,11 +648,13 @@ namespace Dragon
         {
             if (System.IO.File.Exists(fileName))
             {
-                System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName);
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
-                    icon.Handle,
-                    new System.Windows.Int32Rect(0, 0, icon.Width, icon.Height),
-                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                using (System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
+                        icon.Handle,
+                        new System.Windows.Int32Rect(0, 0, icon.Width, icon.Height),
+                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
             }
             return null;
         }

@@ -92,10 +92,16 @@ namespace Dragon
 
         public static ImageSource GetIcon(string fileName)
         {
-            System.Drawing.Icon toBeExtracted = System.Drawing.Icon.ExtractAssociatedIcon(fileName);
-
-            // The handle is converted to a WPF bitmap at the icon's own size.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(toBeExtracted.Handle, new System.Windows.Int32Rect(0, 0, toBeExtracted.Width, toBeExtracted.Height), System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            // A program that is no longer on disk gets no icon.
+            if (!File.Exists(fileName))
+            {
+                return null;
+            }
+            using (System.Drawing.Icon toBeExtracted = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
+            {
+                // The handle is converted to a WPF bitmap at the icon's own size.
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(toBeExtracted.Handle, new System.Windows.Int32Rect(0, 0, toBeExtracted.Width, toBeExtracted.Height), System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            }
         }        
     }
 }

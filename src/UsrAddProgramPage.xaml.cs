@@ -102,9 +102,9 @@ namespace Dragon
             });
 
             // A page holds 4 columns of 7 tiles (28) and is 820 wide, and the strip grows by one
-            // page for each full 28. For example, 60 programs give 60 / 28 = 2, so the strip is
-            // 820 + 2 * 820 = 2460 wide.
-            Pagecount = installedPrograms.Count / 28;
+            // page for each 28 past the first page. For example, 60 programs give 59 / 28 = 2, so
+            // the strip is 820 + 2 * 820 = 2460 wide, and exactly 28 give one page.
+            Pagecount = (installedPrograms.Count - 1) / 28;
             stkpnlAddProgram.Width = 820 + (Pagecount * 820);
             grListProgram.Width = 830 + (Pagecount * 820);
 
@@ -152,10 +152,10 @@ namespace Dragon
             ParsingUsrClickFile(_usrClickDataList);        //從檔案讀出關鍵軟體
 
             // Widths and page count are recomputed to include the user-added programs, which
-            // follow the installed ones in the same columns. AllPage is one more than the number
-            // of full pages. For example, 30 + 10 = 40 tiles give 40 / 28 = 1 and AllPage 2, which
-            // shows the next button.
-            Pagecount = (installedPrograms.Count + _usrClickDataList.Count) / 28;
+            // follow the installed ones in the same columns. AllPage is the number of pages that
+            // the tiles fill. For example, 30 + 10 = 40 tiles give 39 / 28 = 1 and AllPage 2,
+            // which shows the next button.
+            Pagecount = (installedPrograms.Count + _usrClickDataList.Count - 1) / 28;
             stkpnlAddProgram.Width = 820 + (Pagecount * 820);
             grListProgram.Width = 830 + (Pagecount * 820);
             AllPage = Pagecount + 1;
@@ -217,9 +217,8 @@ namespace Dragon
                     {
                         
                         // Each line describes one program: the text before the first comma is the
-                        // file name and the next field is the location. Any further fields are
-                        // ignored.
-                        string[] UserData = line.Split(',');
+                        // file name and the rest of the line, commas included, is the location.
+                        string[] UserData = line.Split(new char[] { ',' }, 2);
                         Int32 Index = 0;
                         foreach (string eachLine in UserData)
                         {                            
@@ -375,8 +374,8 @@ namespace Dragon
                         // Takes the 9 characters just before the last 4, so a path ending in
                         // "\Uninstall.exe" (13 characters) yields "Uninstall". The comparison
                         // ignores case, and an uninstaller gives no path, so its entry is not
-                        // listed.
-                        if (String.Compare(pathBuild.ToString().Substring(pathBuild.ToString().Length - 13, 9), "Uninstall", true) == 0)
+                        // listed. A shorter path cannot end so and is kept.
+                        if (pathBuild.Length >= 13 && String.Compare(pathBuild.ToString().Substring(pathBuild.ToString().Length - 13, 9), "Uninstall", true) == 0)
                         {
                             return string.Empty;
                         }
@@ -386,8 +385,8 @@ namespace Dragon
                 if (File.Exists(DisplayIcon))
                 {
                     // Rejects the same uninstaller names as above, plus any path whose last 11
-                    // characters are "msiexec.exe".
-                    if (String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0 || String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 11, 11), "msiexec.exe", true) == 0)
+                    // characters are "msiexec.exe". A path too short for either is kept.
+                    if ((DisplayIcon.Length >= 13 && String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0) || (DisplayIcon.Length >= 11 && String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 11, 11), "msiexec.exe", true) == 0))
                     {
                         return string.Empty;
                     }
@@ -439,6 +438,7 @@ namespace Dragon
         private static byte[] ImageToByte(System.Drawing.Image img)
         {
             byte[] byteArray = new byte[0];
+            using (img)
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 img.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
@@ -470,7 +470,7 @@ namespace Dragon
                     if (File.Exists(tmp[0]))
                     {
                         StringBuilder pathBuild = new StringBuilder(tmp[0]);
-                        if (String.Compare(pathBuild.ToString().Substring(pathBuild.ToString().Length - 13, 9), "Uninstall", true) == 0)
+                        if (pathBuild.Length >= 13 && String.Compare(pathBuild.ToString().Substring(pathBuild.ToString().Length - 13, 9), "Uninstall", true) == 0)
                         {
                             return null;
                         }
@@ -479,7 +479,7 @@ namespace Dragon
                 }
                 if (File.Exists(DisplayIcon))
                 {
-                    if (String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0)
+                    if (DisplayIcon.Length >= 13 && String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0)
                     {
                         return null;
                     }
@@ -574,6 +574,16 @@ namespace Dragon
                     UsrAP.AddProgram2Stackpanel(strFileName, strFileLocation);
                     stkpnlAddProgramPool.Children.Add(UsrAP);
                     stkpnlAddProgram.Children.Add(stkpnlAddProgramPool);
+
+                    // A fifth column on the last page starts a new page.
+                    if (stkpnlAddProgram.Children.Count > AllPage * 4)
+                    {
+                        stkpnlAddProgram.Width += 820;
+                        grListProgram.Width += 820;
+                        AllPage++;
+                        bnNextPage.IsEnabled = true;
+                        bnNextPage.Visibility = Visibility.Visible;
+                    }
                 }
                 usrAddProgramList.Add(UsrAP);
 
@@ -588,7 +598,7 @@ namespace Dragon
             using (StreamWriter file = System.IO.File.AppendText(strFileName))
             {
                 // Writes one line in the "name,location" form that ParsingUsrClickFile splits at
-                // the comma.
+                // the first comma.
                 file.WriteLine(strProcessName + "," + strProcessLocation);
                 file.Close();
             }

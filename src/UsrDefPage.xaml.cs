@@ -193,13 +193,22 @@ namespace Dragon
             }
         }
 
+        /// <summary>
+        /// Returns the file's associated icon, or null if the file does not exist.
+        /// </summary>
         public static ImageSource GetIcon(string fileName)
         {
-            System.Drawing.Icon i = System.Drawing.Icon.ExtractAssociatedIcon(fileName);
-            return Imaging.CreateBitmapSourceFromHIcon(
-                i.Handle,
-                new Int32Rect(0, 0, i.Width, i.Height),
-                BitmapSizeOptions.FromEmptyOptions());
+            if (!System.IO.File.Exists(fileName))
+            {
+                return null;
+            }
+            using (System.Drawing.Icon i = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
+            {
+                return Imaging.CreateBitmapSourceFromHIcon(
+                    i.Handle,
+                    new Int32Rect(0, 0, i.Width, i.Height),
+                    BitmapSizeOptions.FromEmptyOptions());
+            }
         }
 
         public struct InstalledProgram
@@ -336,8 +345,8 @@ namespace Dragon
                         StringBuilder appLocation = new StringBuilder(cStr[0]);
                         // Takes the 9 characters that end 4 before the end. For C:\X\Uninstall.exe
                         // the last 13 characters are "Uninstall.exe", so this yields "Uninstall"
-                        // and the entry is skipped as an uninstaller.
-                        if (String.Compare(appLocation.ToString().Substring(appLocation.ToString().Length - 13, 9), "Uninstall", true) == 0) return string.Empty;
+                        // and the entry is skipped as an uninstaller. A shorter path is kept.
+                        if (appLocation.Length >= 13 && String.Compare(appLocation.ToString().Substring(appLocation.ToString().Length - 13, 9), "Uninstall", true) == 0) return string.Empty;
 
                         return appLocation.ToString();
                     }
@@ -347,8 +356,8 @@ namespace Dragon
                 {
                     // The extension check below is case-sensitive, so ".EXE" falls through to an
                     // empty result.
-                    if ((String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0) ||
-                        (String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 11, 11), "msiexec.exe", true) == 0)
+                    if ((DisplayIcon.Length >= 13 && String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0) ||
+                        (DisplayIcon.Length >= 11 && String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 11, 11), "msiexec.exe", true) == 0)
                        )
                     {
                         return string.Empty;
@@ -413,7 +422,7 @@ namespace Dragon
                     if (System.IO.File.Exists(cStr[0]) == true)
                     {
                         StringBuilder appLocation = new StringBuilder(cStr[0]);
-                        if (String.Compare(appLocation.ToString().Substring(appLocation.ToString().Length - 13, 9), "Uninstall", true) == 0) return null;
+                        if (appLocation.Length >= 13 && String.Compare(appLocation.ToString().Substring(appLocation.ToString().Length - 13, 9), "Uninstall", true) == 0) return null;
                         return ImageToByte(Icon.ExtractAssociatedIcon((appLocation.ToString())).ToBitmap());
 
                     }
@@ -421,7 +430,7 @@ namespace Dragon
 
                 if (System.IO.File.Exists(DisplayIcon) == true)
                 {
-                    if (String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0 ) return null;
+                    if (DisplayIcon.Length >= 13 && String.Compare(DisplayIcon.Substring(DisplayIcon.Length - 13, 9), "Uninstall", true) == 0 ) return null;
                     
                     if (System.IO.Path.GetExtension(DisplayIcon) == ".exe")
                     {
@@ -479,6 +488,7 @@ namespace Dragon
         private static byte[] ImageToByte(System.Drawing.Image img)
         {
             byte[] ba = new byte[0];
+            using (img)
             using (var ms = new MemoryStream())
             {
                 img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
@@ -515,9 +525,9 @@ namespace Dragon
 
                 UsrAddProgram usrAddProgram = new UsrAddProgram(strProcessName, strProcessLocation);
 
-                // Assumes the list already has at least one row. The new box goes into the last
-                // row, or into a fresh row when that one is full.
-                Grid grid = (Grid)lvListProgram.Items[lvListProgram.Items.Count-1];
+                // The new box goes into the last row, or into a fresh row when that one is full or
+                // the list has no row yet.
+                Grid grid = lvListProgram.Items.Count > 0 ? (Grid)lvListProgram.Items[lvListProgram.Items.Count-1] : null;
 
                 RtUICtrlLib.ImageCheckBox imageCheckBox = new RtUICtrlLib.ImageCheckBox();
                 InitImageCheckBox(imageCheckBox);
@@ -525,7 +535,7 @@ namespace Dragon
                 imageCheckBox.ImageIconSource = GetIcon(strProcessLocation);
                 imageCheckBox.ImageIconPath = strProcessLocation;
 
-                if (grid.Children.Count == 3 )
+                if (grid == null || grid.Children.Count == 3 )
                 {
                     grid = new Grid();
                     InitAddProgramPool(ref grid);
@@ -560,9 +570,8 @@ namespace Dragon
         }
 
         /// <summary>
-        /// Each line is split on commas. Only field 0 (name) and field 1 (location) are kept, so a
-        /// location containing a comma is cut at it. A missing file is caught and logged, and the
-        /// list stays empty.
+        /// Each line is split at its first comma into the name and the location, so a location
+        /// may hold commas. A missing file is caught and logged, and the list stays empty.
         /// </summary>
         private void ParsingUsrClickFile(List<UsrClickData> _usrClickDataList)
         {
@@ -577,7 +586,7 @@ namespace Dragon
                     UsrClickData usrClickData = new UsrClickData();
                     while ((line = r.ReadLine()) != null)
                     {
-                        String[] cStr = line.Split(',');
+                        String[] cStr = line.Split(new char[] { ',' }, 2);
                         int i ;
                         i = 0;
                         foreach( string s in cStr)

@@ -101,11 +101,18 @@ namespace Dragon
 
         private ImageSource GetIcon(string fileName)
         {
-            Icon i = Icon.ExtractAssociatedIcon(fileName);
-            return Imaging.CreateBitmapSourceFromHIcon(
-                i.Handle,
-                new Int32Rect(0, 0, i.Width, i.Height),
-                BitmapSizeOptions.FromEmptyOptions());
+            // A program that is no longer on disk is listed without an icon.
+            if (!System.IO.File.Exists(fileName))
+            {
+                return null;
+            }
+            using (Icon i = Icon.ExtractAssociatedIcon(fileName))
+            {
+                return Imaging.CreateBitmapSourceFromHIcon(
+                    i.Handle,
+                    new Int32Rect(0, 0, i.Width, i.Height),
+                    BitmapSizeOptions.FromEmptyOptions());
+            }
         }
 
         private void bnTmp_Click(object sender, RoutedEventArgs e)
