@@ -97,28 +97,31 @@ namespace Dragon
                 FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://" + Dragon.Properties.Settings.Default.DBUpdateServer + "/DragonDB/DBVersion.dat");
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential("FTP_USER", "FTP_PASSWORD");
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-
-                StreamReader sr = new StreamReader(response.GetResponseStream());
-                String strLine;
-                int Index = 0;
-
-                // Read and display lines from the file until the end of the file is reached.
-                while ((strLine = sr.ReadLine()) != null)
+                // The log-in and the files go over TLS, checked against the server's certificate.
+                request.EnableSsl = true;
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                 {
-                    switch (Index)
+                    String strLine;
+                    int Index = 0;
+
+                    // Read and display lines from the file until the end of the file is reached.
+                    while ((strLine = sr.ReadLine()) != null)
                     {
-                        case 0:
-                            ftpVersion = strLine;
-                            break;
-                        case 1:
-                        default:
-                            break;
+                        switch (Index)
+                        {
+                            case 0:
+                                ftpVersion = strLine;
+                                break;
+                            case 1:
+                            default:
+                                break;
+                        }
+                        Index++;
                     }
-                    Index++;
+                    sr.Close();
+                    response.Close();
                 }
-                sr.Close();
-                response.Close();
                 fRet = true;
             }
             catch (Exception e)
@@ -140,23 +143,25 @@ namespace Dragon
                 FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://" + Dragon.Properties.Settings.Default.DBUpdateServer + "/DragonDB/DragonDB.zip");
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential("FTP_USER", "FTP_PASSWORD");
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-
-                Stream responseStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream);
-
-                byte[] buffer = new byte[2048];
-                FileStream fs = new FileStream(Constants.DBdownloadedFile, FileMode.Create);
-                int ReadCount = responseStream.Read(buffer, 0, buffer.Length);
-                while (ReadCount > 0)
+                request.EnableSsl = true;
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
+                using (FileStream fs = new FileStream(Constants.DBdownloadedFile, FileMode.Create))
                 {
-                    fs.Write(buffer, 0, ReadCount);
-                    ReadCount = responseStream.Read(buffer, 0, buffer.Length);
-                }
+                    StreamReader reader = new StreamReader(responseStream);
 
-                fs.Close();
-                responseStream.Close();
-                response.Close();
+                    byte[] buffer = new byte[2048];
+                    int ReadCount = responseStream.Read(buffer, 0, buffer.Length);
+                    while (ReadCount > 0)
+                    {
+                        fs.Write(buffer, 0, ReadCount);
+                        ReadCount = responseStream.Read(buffer, 0, buffer.Length);
+                    }
+
+                    fs.Close();
+                    responseStream.Close();
+                    response.Close();
+                }
 
                 ret = true;
             }
@@ -192,11 +197,19 @@ namespace Dragon
             {
                 System.Console.WriteLine(e.Message);
                 MessageBox.Show("File was exist, please update database again.");
+                // The folder left from an earlier extraction is removed, so the next try can extract.
                 string zipFileRemoveEx = zipFile.Remove(zipFile.Length - 4);
-                if (File.Exists(zipFileRemoveEx))
+                if (System.IO.Directory.Exists(zipFileRemoveEx))
                 {
-                    File.Delete(zipFileRemoveEx);
+                    System.IO.Directory.Delete(zipFileRemoveEx, true);
                 }
+                ret = false;
+            }
+            catch (InvalidDataException e)
+            {
+                // A damaged archive: nothing is replaced.
+                System.Console.WriteLine(e.Message);
+                MessageBox.Show(Dragon.Properties.Resources.strLocDownloadDBfail);
                 ret = false;
             }
 
@@ -233,6 +246,13 @@ namespace Dragon
                         // UnZip file
                         if (UnZip(Constants.DBdownloadedFile, System.IO.Path.GetTempPath()) == false)
                         {
+                            return;
+                        }
+
+                        // An archive without the DragonDB folder replaces nothing.
+                        if (!System.IO.Directory.Exists(Constants.DBdownloadedPath))
+                        {
+                            MessageBox.Show(Dragon.Properties.Resources.strLocDownloadDBfail);
                             return;
                         }
 
@@ -319,7 +339,8 @@ namespace Dragon
                         }
 
                         string text = System.IO.File.ReadAllText("info.dat");
-                        text = text.Replace(DBVersion, strDBversion);
+                        // With no database version line yet, the new one is added as the second line.
+                        text = string.IsNullOrEmpty(DBVersion) ? text.TrimEnd() + Environment.NewLine + strDBversion : text.Replace(DBVersion, strDBversion);
                         System.IO.File.WriteAllText("info.dat", text);
 
                         DBVersion = strDBversion;

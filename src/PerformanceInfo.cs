@@ -67,7 +67,8 @@ namespace Dragon
 
         public TimeSpan UpdateInterval
         {
-            get { return updateInterval; }
+            // Reports the interval the timer samples at now, which is 500 ms until Run.
+            get { return timer.Interval; }
             set
             {
                 updateInterval = value;

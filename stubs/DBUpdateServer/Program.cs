@@ -1,12 +1,15 @@
 // Stands in for the database update server that the About page asks (AboutPage.CheckDBversion and
-// DownloadDatabase): an FTP server on 127.0.0.1 that accepts only the user name and password the
-// page sends, and serves DragonDB/DBVersion.dat and DragonDB/DragonDB.zip, made at start from the
-// text files beside this program.
+// DownloadDatabase): an FTP server on 127.0.0.1 that takes the page's TLS (AUTH TLS) with a
+// self-signed certificate for localhost, accepts only the user name and password the page sends,
+// and serves DragonDB/DBVersion.dat and DragonDB/DragonDB.zip, made at start from the text files
+// beside this program.
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Security.Claims;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using FubarDev.FtpServer;
@@ -25,6 +28,7 @@ namespace DBUpdateServer
             int port = args.Length > 0 ? int.Parse(args[0]) : 2121;
             string root = Path.Combine(Path.GetTempPath(), "DBUpdateServer");
             MakeDatabase(AppContext.BaseDirectory, Path.Combine(root, "DragonDB"));
+            X509Certificate2 certificate = LoadCertificate(Path.Combine(Path.GetTempPath(), "DBUpdateServer.pfx"));
 
             var services = new ServiceCollection();
             services.Configure<DotNetFileSystemOptions>(opt => opt.RootPath = root);
@@ -33,6 +37,7 @@ namespace DBUpdateServer
                 opt.ServerAddress = "127.0.0.1";
                 opt.Port = port;
             });
+            services.Configure<AuthTlsOptions>(opt => opt.ServerCertificate = certificate);
             services.AddFtpServer(builder => builder.UseDotNetFileSystem());
             services.AddSingleton<IMembershipProvider, UpdateUserMembershipProvider>();
 
@@ -66,6 +71,29 @@ namespace DBUpdateServer
                     }
                 }
             }
+        }
+
+        // Made once and kept outside the served folder, with its public part in DBUpdateServer.cer,
+        // so that the machine running the program can trust it once.
+        private static X509Certificate2 LoadCertificate(string pfxFile)
+        {
+            if (!File.Exists(pfxFile))
+            {
+                using (RSA key = RSA.Create(2048))
+                {
+                    var request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                    var names = new SubjectAlternativeNameBuilder();
+                    names.AddDnsName("localhost");
+                    request.CertificateExtensions.Add(names.Build());
+                    using (X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5)))
+                    {
+                        File.WriteAllBytes(pfxFile, certificate.Export(X509ContentType.Pfx));
+                        File.WriteAllBytes(Path.ChangeExtension(pfxFile, ".cer"), certificate.Export(X509ContentType.Cert));
+                    }
+                }
+            }
+
+            return X509CertificateLoader.LoadPkcs12FromFile(pfxFile, null);
         }
 
         private static string[] ServedLines(string file)
