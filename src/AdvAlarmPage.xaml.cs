@@ -24,7 +24,7 @@ namespace Dragon
             systemInfo = _systemInfo;
 
             // Setup paths
-            uiEGKUsrCtrl.ErrMsgFolder = systemInfo.ErrMsgFolder;
+            uiEKGUsrCtrl.ErrMsgFolder = systemInfo.ErrMsgFolder;
 
             InitComponent();
 
@@ -43,7 +43,7 @@ namespace Dragon
                 UiPingServer.IsEnabled = true;
                 bnApply.IsEnabled = true;
                 imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_on.png", UriKind.Relative));
-                uiEGKUsrCtrl.StartEKGRefresh();
+                uiEKGUsrCtrl.StartEKGRefresh();
             }
             else
             {
@@ -51,7 +51,7 @@ namespace Dragon
                 UiPingServer.IsEnabled = false;
                 bnApply.IsEnabled = false;
                 imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_off.png", UriKind.Relative));
-                uiEGKUsrCtrl.StopEGKRefresh();
+                uiEKGUsrCtrl.StopEKGRefresh();
             }
         }
 
@@ -64,11 +64,11 @@ namespace Dragon
                 return;
             }
 
-            uiEGKUsrCtrl.StopEGKRefresh();
-            uiEGKUsrCtrl.PingServer = UiPingServer.Text;
-            uiEGKUsrCtrl.maxValue = dThreshold;
-            uiEGKUsrCtrl.RemoveLine("PING");
-            uiEGKUsrCtrl.StartEKGRefresh();
+            uiEKGUsrCtrl.StopEKGRefresh();
+            uiEKGUsrCtrl.PingServer = UiPingServer.Text;
+            uiEKGUsrCtrl.maxValue = dThreshold;
+            uiEKGUsrCtrl.RemoveLine("PING");
+            uiEKGUsrCtrl.StartEKGRefresh();
 
             Write2File();
         }
@@ -78,7 +78,7 @@ namespace Dragon
             using (StreamWriter outputFile = File.CreateText("AdvAlarm.bin"))
             {
                 // The threshold is kept in the invariant culture, so a decimal comma cannot split it.
-                outputFile.WriteLine(uiEGKUsrCtrl.PingServer + ',' + uiEGKUsrCtrl.maxValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                outputFile.WriteLine(uiEKGUsrCtrl.PingServer + ',' + uiEKGUsrCtrl.maxValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 outputFile.Close();
             }
         }
@@ -107,11 +107,11 @@ namespace Dragon
                                 // 1: maxValue
                                 case 0:
                                     UiPingServer.Text = n;
-                                    uiEGKUsrCtrl.PingServer = UiPingServer.Text;
+                                    uiEKGUsrCtrl.PingServer = UiPingServer.Text;
                                     break;
                                 case 1:
-                                    uiEGKUsrCtrl.maxValue = Convert.ToDouble(n, System.Globalization.CultureInfo.InvariantCulture);
-                                    UiThreshold.Text = uiEGKUsrCtrl.maxValue.ToString();
+                                    uiEKGUsrCtrl.maxValue = Convert.ToDouble(n, System.Globalization.CultureInfo.InvariantCulture);
+                                    UiThreshold.Text = uiEKGUsrCtrl.maxValue.ToString();
                                     break;
                             }
                             Index++;
@@ -139,7 +139,7 @@ namespace Dragon
                 bnApply.IsEnabled = true;
                 bnOpenErrMsg.IsEnabled = false;
                 imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_on.png", UriKind.Relative));
-                uiEGKUsrCtrl.StartEKGRefresh();
+                uiEKGUsrCtrl.StartEKGRefresh();
             }
             else
             {
@@ -149,7 +149,7 @@ namespace Dragon
                 bnApply.IsEnabled = false;
                 bnOpenErrMsg.IsEnabled = true;
                 imgAdvAlarmSwitch.Source = new BitmapImage(new Uri("image/SP_CF_switch_off.png", UriKind.Relative));
-                uiEGKUsrCtrl.StopEGKRefresh();
+                uiEKGUsrCtrl.StopEKGRefresh();
             }
         }
 
@@ -158,7 +158,7 @@ namespace Dragon
             // Configure open file dialog box
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
             dlg.DefaultExt = ".Dindex"; // Default file extension
-            string strInitpath = uiEGKUsrCtrl.ErrMsgFolder;
+            string strInitpath = uiEKGUsrCtrl.ErrMsgFolder;
             dlg.InitialDirectory = strInitpath;
             dlg.Filter = "Dragon Message Files (*.Dindex)|*.Dindex"; // Filter files by extension
 

@@ -135,12 +135,12 @@ namespace Dragon
                         pInfo.psrRule = 0;
 
                         // 通过参数 Separator 分隔符 对字符串进行分割操作           
-                        string[] Strarry = curLine.Split(',');
+                        string[] strArray = curLine.Split(',');
                         int index = 0;
                         int modeTypeInt = 0;
                         int priorityInt = 0;
 
-                        foreach (string str in Strarry)
+                        foreach (string str in strArray)
                         {
                             if (index == 0)
                             {
@@ -303,7 +303,7 @@ namespace Dragon
             currentSort = Sorting.Block;
         }
 
-        public void SortByPrioirty()
+        public void SortByPriority()
         {
             UIListProcessList = new ObservableCollection<ProcessItem>(UIListProcessList.OrderBy(i => i.GetSortPriority()));
             currentSort = Sorting.Priority;

@@ -45,7 +45,7 @@ namespace Dragon
                 // Called only after UsrSelModeType holds the new mode, since the process list is
                 // rebuilt for whatever mode is stored there.
                 listNetworkProcess.UserSelectModeChanged();
-                listNetworkProcess.SortByPrioirty();
+                listNetworkProcess.SortByPriority();
 
                 // Reassigned after each re-sort so the ListView points at the current
                 // UIListProcessList.
@@ -61,7 +61,7 @@ namespace Dragon
                 listNetworkProcess.SaveGroupProcessInfo(systemInfo.UsrSelModeType);
                 systemInfo.UsrSelModeType = ModeType.USR_SEL_GAME;
                 listNetworkProcess.UserSelectModeChanged();
-                listNetworkProcess.SortByPrioirty();
+                listNetworkProcess.SortByPriority();
 
                 lvListNetworkProcess.ItemsSource = listNetworkProcess.UIListProcessList;
             }
@@ -75,7 +75,7 @@ namespace Dragon
                 listNetworkProcess.SaveGroupProcessInfo(systemInfo.UsrSelModeType);
                 systemInfo.UsrSelModeType = ModeType.USR_SEL_STREAM;
                 listNetworkProcess.UserSelectModeChanged();
-                listNetworkProcess.SortByPrioirty();
+                listNetworkProcess.SortByPriority();
 
                 lvListNetworkProcess.ItemsSource = listNetworkProcess.UIListProcessList;
             }
@@ -89,7 +89,7 @@ namespace Dragon
                 listNetworkProcess.SaveGroupProcessInfo(systemInfo.UsrSelModeType);
                 systemInfo.UsrSelModeType = ModeType.USR_SEL_BROWSER;
                 listNetworkProcess.UserSelectModeChanged();
-                listNetworkProcess.SortByPrioirty();
+                listNetworkProcess.SortByPriority();
 
                 lvListNetworkProcess.ItemsSource = listNetworkProcess.UIListProcessList;
             }
@@ -114,7 +114,7 @@ namespace Dragon
                     listNetworkProcess.SaveGroupProcessInfo(systemInfo.UsrSelModeType);
                     systemInfo.UsrSelModeType = ModeType.USR_SEL_DEFINED;
                     listNetworkProcess.UserSelectModeChanged();
-                    listNetworkProcess.SortByPrioirty();
+                    listNetworkProcess.SortByPriority();
 
                     lvListNetworkProcess.ItemsSource = listNetworkProcess.UIListProcessList;
                 }
@@ -136,7 +136,7 @@ namespace Dragon
 
         private void bnSortPriority_Click(object sender, RoutedEventArgs e)
         {
-            listNetworkProcess.SortByPrioirty();
+            listNetworkProcess.SortByPriority();
             lvListNetworkProcess.ItemsSource = listNetworkProcess.UIListProcessList;
         }
 

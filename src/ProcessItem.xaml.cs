@@ -355,10 +355,10 @@ namespace Dragon
         /// </summary>
         public void RefreshUIBWLock(ulong _nBlock)
         {
-            bool block2 = Convert.ToBoolean(_nBlock);
-            if (IsBWLock != block2)
+            bool isBlocked = Convert.ToBoolean(_nBlock);
+            if (IsBWLock != isBlocked)
             {
-                IsBWLock = block2;
+                IsBWLock = isBlocked;
             }
         }
         public ModeType GetProcessItemMode()

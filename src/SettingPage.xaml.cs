@@ -204,7 +204,7 @@ namespace Dragon
         /// Keeps IsAutoPriority and IsEnableCrossFire as opposites of each other. The driver is
         /// told first.
         /// </summary>
-        private void EnableCrossFile(bool isEnable)
+        private void EnableCrossFire(bool isEnable)
         {
             API_EnableCrossFire(isEnable);
             systemInfo.IsAutoPriority = !isEnable;

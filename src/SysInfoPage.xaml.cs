@@ -341,7 +341,7 @@ namespace Dragon
 
         }
     
-        private void timerSpeedTetst_Elapsed(object sender, ElapsedEventArgs e)
+        private void timerSpeedTest_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Counts ticks and refreshes the bandwidth once the count passes 60, then stops the
             // timer and resets the count. The refresh goes through the Dispatcher because

@@ -207,7 +207,7 @@ namespace Dragon
             }
         }
 
-        private static string QueryProcessorID()
+        private static string QueryProcessorName()
         {
             ManagementClass oMClass = new ManagementClass("Win32_Processor");
 
@@ -224,19 +224,19 @@ namespace Dragon
 
         private static string QueryMemoryInfo()
         {
-            long _nTotalMemInMB = 0;
+            long _nTotalMemInBytes = 0;
 
             ManagementClass oMClass = new ManagementClass("Win32_PhysicalMemory");
             foreach (ManagementObject oMObject in oMClass.GetInstances())
             {
-                // Capacity is in bytes, so the sum is a byte count despite the variable name; two
-                // 8 GB modules give 17179869184.
-                _nTotalMemInMB += Convert.ToInt64(oMObject.Properties["Capacity"].Value.ToString());
+                // Capacity is in bytes, so the sum is a byte count; two 8 GB modules give
+                // 17179869184.
+                _nTotalMemInBytes += Convert.ToInt64(oMObject.Properties["Capacity"].Value.ToString());
             }
 
-            if (_nTotalMemInMB != 0)
+            if (_nTotalMemInBytes != 0)
             {
-                return _nTotalMemInMB.ToString();
+                return _nTotalMemInBytes.ToString();
             }
 
             return "0";
@@ -298,7 +298,7 @@ namespace Dragon
             //取得 OS 版本資訊
             strOSINFO = QueryOSInfo();
             //取得 CPU 版本資訊
-            strCPUINFO = QueryProcessorID();
+            strCPUINFO = QueryProcessorName();
             //取得記憶體資訊
             strMEMINFO = QueryMemoryInfo();
             //取得 VGA 數量

@@ -164,9 +164,9 @@ namespace Dragon
                 bnNextPage.IsEnabled = true;
                 bnNextPage.Visibility = Visibility.Visible;
             }
-            foreach (UsrClickData AEach in _usrClickDataList)
+            foreach (UsrClickData usrClickData in _usrClickDataList)
             {
-                UsrAddProgram UsrAP = new UsrAddProgram(AEach._FileName, AEach._FileLocation);
+                UsrAddProgram UsrAP = new UsrAddProgram(usrClickData._FileName, usrClickData._FileLocation);
                 UsrAP.IsSelected = false;
                 UsrAP.imgChkBox.Visibility = Visibility.Hidden;
 
@@ -187,12 +187,12 @@ namespace Dragon
                     stkpnlAddProgramPool.Margin = new Thickness(5, 0, 0, 0);
                     InitAddProgramPool(ref stkpnlAddProgramPool);
 
-                    UsrAP.AddProgram2Stackpanel(AEach._FileName, AEach._FileLocation);
+                    UsrAP.AddProgram2Stackpanel(usrClickData._FileName, usrClickData._FileLocation);
                     stkpnlAddProgramPool.Children.Add(UsrAP);
                 }
                 else
                 {
-                    UsrAP.AddProgram2Stackpanel(AEach._FileName, AEach._FileLocation);
+                    UsrAP.AddProgram2Stackpanel(usrClickData._FileName, usrClickData._FileLocation);
                     stkpnlAddProgramPool.Children.Add(UsrAP);
                 }
                 usrAddProgramList.Add(UsrAP);
@@ -414,20 +414,20 @@ namespace Dragon
                 // With no DisplayIcon, the path is InstallLocation plus the display name plus
                 // ".exe". For example, "C:\Foo" and "Foo" give "C:\Foo\Foo.exe" once the trailing
                 // backslash is added.
-                string path2 = subkey.GetValue("InstallLocation") == null ? string.Empty : subkey.GetValue("InstallLocation").ToString();            //get each service's installlocation
-                if (path2.Length == 0)
+                string InstallLocation = subkey.GetValue("InstallLocation") == null ? string.Empty : subkey.GetValue("InstallLocation").ToString();            //get each service's installlocation
+                if (InstallLocation.Length == 0)
                     return string.Empty;
-                if (String.Compare(path2.Substring(path2.Length - 1, 1), "\\") != 0)
+                if (String.Compare(InstallLocation.Substring(InstallLocation.Length - 1, 1), "\\") != 0)
                 {
-                    path2 += "\\";
+                    InstallLocation += "\\";
                 }
 
-                if (!string.IsNullOrEmpty(path2))
+                if (!string.IsNullOrEmpty(InstallLocation))
                 {
                     DisplayName += ".exe";
-                    if (File.Exists(path2 + DisplayName))
+                    if (File.Exists(InstallLocation + DisplayName))
                     {
-                        return path2 + DisplayName;
+                        return InstallLocation + DisplayName;
                     }
                     return string.Empty;
                 }
@@ -497,35 +497,35 @@ namespace Dragon
 
                 // Reached when DisplayIcon does not name an existing file directly. It is then
                 // tried relative to InstallLocation.
-                string path2 = subkey.GetValue("InstallLocation") == null ? string.Empty : subkey.GetValue("InstallLocation").ToString();
-                if (!string.IsNullOrEmpty(path2) && File.Exists(path2 + DisplayIcon))
+                string InstallLocation = subkey.GetValue("InstallLocation") == null ? string.Empty : subkey.GetValue("InstallLocation").ToString();
+                if (!string.IsNullOrEmpty(InstallLocation) && File.Exists(InstallLocation + DisplayIcon))
                 {
-                    if (Path.GetExtension(path2 + DisplayIcon) == ".exe")
+                    if (Path.GetExtension(InstallLocation + DisplayIcon) == ".exe")
                     {
-                        return ImageToByte(System.Drawing.Icon.ExtractAssociatedIcon(path2 + DisplayIcon).ToBitmap());
+                        return ImageToByte(System.Drawing.Icon.ExtractAssociatedIcon(InstallLocation + DisplayIcon).ToBitmap());
                     }
-                    else if (Path.GetExtension(path2 + DisplayIcon) == ".ico")
+                    else if (Path.GetExtension(InstallLocation + DisplayIcon) == ".ico")
                     {
-                        System.Drawing.Icon tmp_icon = new System.Drawing.Icon(path2 + DisplayIcon); ;
+                        System.Drawing.Icon tmp_icon = new System.Drawing.Icon(InstallLocation + DisplayIcon); ;
                         return ImageToByte(tmp_icon.ToBitmap());
                     }
                 }
             }
             else
             {
-                string path2 = subkey.GetValue("InstallLocation") == null ? string.Empty : subkey.GetValue("InstallLocation").ToString();            //get each service's InstallLocation
-                if (path2.Length == 0)
+                string InstallLocation = subkey.GetValue("InstallLocation") == null ? string.Empty : subkey.GetValue("InstallLocation").ToString();            //get each service's InstallLocation
+                if (InstallLocation.Length == 0)
                     return null;
-                if (String.Compare(path2.Substring(path2.Length - 1, 1), "\\") != 0)
+                if (String.Compare(InstallLocation.Substring(InstallLocation.Length - 1, 1), "\\") != 0)
                 {
-                    path2 += "\\";
+                    InstallLocation += "\\";
                 }
-                if (!string.IsNullOrEmpty(path2))
+                if (!string.IsNullOrEmpty(InstallLocation))
                 {
                     DisplayName += ".exe";
-                    if (File.Exists(path2 + DisplayName))
+                    if (File.Exists(InstallLocation + DisplayName))
                     {
-                        return ImageToByte(System.Drawing.Icon.ExtractAssociatedIcon(path2 + DisplayName).ToBitmap());
+                        return ImageToByte(System.Drawing.Icon.ExtractAssociatedIcon(InstallLocation + DisplayName).ToBitmap());
                     }
                     return null;
                 }

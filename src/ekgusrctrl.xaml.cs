@@ -128,7 +128,7 @@ namespace Dragon
             // This assigns the value to itself only to run the setter, so the axis tags are filled
             // at start-up.
             maxValue = maxValue;
-            timerRefreshEKG.Tick += timerBwUsage_Elapsed;
+            timerRefreshEKG.Tick += timerRefreshEKG_Elapsed;
             timerRefreshEKG.Interval = TimeSpan.FromMilliseconds(1000);
         }
 
@@ -151,7 +151,7 @@ namespace Dragon
             timerRefreshEKG.Start();
         }
 
-        public void StopEGKRefresh()
+        public void StopEKGRefresh()
         {
             timerRefreshEKG.Stop();
             IC_Heart.BeginAnimation(UIElement.OpacityProperty, null);
@@ -169,7 +169,7 @@ namespace Dragon
         /// segments and two baseline segments. The trace therefore always moves the same distance
         /// per tick.
         /// </summary>
-        void timerBwUsage_Elapsed(object sender, EventArgs e)
+        void timerRefreshEKG_Elapsed(object sender, EventArgs e)
         {
             nPingCount++;
             pingOptions.DontFragment = true;
