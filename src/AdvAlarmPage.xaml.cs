@@ -34,8 +34,8 @@ namespace Dragon
 
         private void InitComponent()
         {
-            UiPingServer.Text = "www.google.com";
-            UiThreshold.Text = ((ushort)30).ToString();
+            UiPingServer.Text = Constants.PingServer;
+            UiThreshold.Text = Constants.unPingThreshold.ToString();
 
             if(systemInfo.IsEnableAdvAlarm == true)
             {
@@ -75,7 +75,7 @@ namespace Dragon
 
         private void Write2File()
         {
-            using (StreamWriter outputFile = File.CreateText("AdvAlarm.bin"))
+            using (StreamWriter outputFile = File.CreateText(Constants.AdvAlarmFileName))
             {
                 // The threshold is kept in the invariant culture, so a decimal comma cannot split it.
                 outputFile.WriteLine(uiEKGUsrCtrl.PingServer + ',' + uiEKGUsrCtrl.maxValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -89,7 +89,7 @@ namespace Dragon
 
             try
             {
-                using (StreamReader sr = new StreamReader("AdvAlarm.bin"))
+                using (StreamReader sr = new StreamReader(Constants.AdvAlarmFileName))
                 {
                     ret = true;
                     String strLine;
@@ -157,10 +157,10 @@ namespace Dragon
         {
             // Configure open file dialog box
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
-            dlg.DefaultExt = ".Dindex"; // Default file extension
+            dlg.DefaultExt = Constants.ErrMsgIndexExtension; // Default file extension
             string strInitpath = uiEKGUsrCtrl.ErrMsgFolder;
             dlg.InitialDirectory = strInitpath;
-            dlg.Filter = "Dragon Message Files (*.Dindex)|*.Dindex"; // Filter files by extension
+            dlg.Filter = Constants.ErrMsgIndexFilterDesc; // Filter files by extension
 
             // Show open file dialog box
             Nullable<bool> result = dlg.ShowDialog();

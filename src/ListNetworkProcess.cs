@@ -473,9 +473,8 @@ namespace Dragon
         private void GetAllNetworkProcess()
         {
             ulong pqRuleTable = API_GetRuleTableMemAddr();
-            // 260 characters matches MAX_PATH for the native name and path buffers.
-            StringBuilder ProcessName = new StringBuilder(260);
-            StringBuilder ProcessPath = new StringBuilder(260);
+            StringBuilder ProcessName = new StringBuilder(Constants.MAX_PATH);
+            StringBuilder ProcessPath = new StringBuilder(Constants.MAX_PATH);
 
             for (uint i = 0; i < 32; i++)
             {
@@ -962,7 +961,7 @@ namespace Dragon
                     int adapterType = 0;
                     if(API_GetSpeciAdapType(nCFAdapterIndex_DLL, ref adapterType) == true)
                     {
-                        if (adapterType == 1)
+                        if (adapterType == (int)CAPIData.ENUMADAPTERTYPE.WIFIADAPTER)
                         {
                             //mark as TapAdap
                             item.RefreshGroupUI(false, nCFAdapterIndex_UI, true);

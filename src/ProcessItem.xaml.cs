@@ -103,12 +103,12 @@ namespace Dragon
             if (IsRtDefDNSRule(psrRule))
             {
                 isDNSRule = true;
-                StringBuilder pstrICONaddr = new StringBuilder(260);
+                StringBuilder pstrICONaddr = new StringBuilder(Constants.MAX_PATH);
                 RuleICONAddr(psrRule, pstrICONaddr);
                 string[] files = pstrICONaddr.ToString().Split('/');
                 // The file name is the last '/'-separated segment of the icon address, placed
                 // under a "noci" folder in the current directory.
-                string strTestPath = (System.IO.Directory.GetCurrentDirectory().ToString() + "\\noci\\" + files[files.Length - 1]);
+                string strTestPath = (System.IO.Directory.GetCurrentDirectory() + Constants.IconFolder + files[files.Length - 1]);
                 // Random 5-character suffixes are appended, not substituted, until the path names
                 // no existing file, so every rule gets its own download target and an older icon
                 // is never overwritten.
@@ -122,7 +122,7 @@ namespace Dragon
                 // on a bad icon address.
                 try
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Directory.GetCurrentDirectory().ToString() + "\\noci\\");
+                    System.IO.Directory.CreateDirectory(System.IO.Directory.GetCurrentDirectory() + Constants.IconFolder);
                     using (System.Net.WebClient client = new System.Net.WebClient())
                     {
                         client.DownloadFile(pstrICONaddr.ToString(), strTestPath);

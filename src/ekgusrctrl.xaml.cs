@@ -49,10 +49,10 @@ namespace Dragon
 
         DispatcherTimer timerRefreshEKG = new DispatcherTimer();
 
-        public string ErrMsgFolder { get; set; } = @"C:\Program Files (x86)\Realtek\Dragon\ErrMsg";
-        public string PingServer { get; set; } = "www.google.com";
+        public string ErrMsgFolder { get; set; } = Constants.InitLogErrFolder;
+        public string PingServer { get; set; } = Constants.PingServer;
 
-        private double _maxValue = 30;
+        private double _maxValue = Constants.unPingThreshold;
 
         /// <summary>
         /// Setting this also rewrites the five upper axis tags in equal fifths. For example, 30
@@ -175,7 +175,7 @@ namespace Dragon
             pingOptions.DontFragment = true;
 
             //創建傳送的資料
-            string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+            string data = Constants.PingData;
             byte[] buffer = Encoding.ASCII.GetBytes(data);
 
             //設定timeout
@@ -302,9 +302,9 @@ namespace Dragon
         /// </summary>
         void InitErrLogMsg()
         {
-            ErrLogIndexFileName = ErrMsgFolder + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".Dindex";
-            ErrLogFile = ErrMsgFolder + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_normal.msg";
-            ErrLogFileWarning = ErrMsgFolder + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_warnning.msg";
+            ErrLogIndexFileName = ErrMsgFolder + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + Constants.ErrMsgIndexExtension;
+            ErrLogFile = ErrMsgFolder + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + Constants.ErrMsgNormalFile + Constants.ErrMsgExtension;
+            ErrLogFileWarning = ErrMsgFolder + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + Constants.ErrMsgWarnningFile + Constants.ErrMsgExtension;
             ErrLogIndexDesc = ErrLogFile + "," + ErrLogFileWarning;
         }
 
@@ -334,7 +334,7 @@ namespace Dragon
                 {
                     if (ErrLogMsg_Connect.Count == 0)
                     {
-                        writer.WriteLine("All packet was drop in this testing");
+                        writer.WriteLine(Constants.ErrMsg_DropAllPacket);
                     }
                     else
                     {
@@ -356,7 +356,7 @@ namespace Dragon
                 {
                     if (ErrLogMsg_Disconnect.Count == 0)
                     {
-                        writer.WriteLine("There is no drop packet and exceed threshold round trip in this testing.");
+                        writer.WriteLine(Constants.ErrMsg_NoPingLost);
                     }
                     else
                     {

@@ -33,12 +33,12 @@ namespace Dragon
         /// Holds the slot numbers of linked adapters in the order they were found. Only the first
         /// _nLinkCount entries are meaningful; the rest stay RBSELECTION_MAX.
         /// </summary>
-        private RtRadioButton.RBSelection[] AdapterIsLink = new RtRadioButton.RBSelection[4];
+        private RtRadioButton.RBSelection[] AdapterIsLink = new RtRadioButton.RBSelection[MAXADAPTER];
         /// <summary>
         /// Maps radio slot i to the DLL's adapter index. A slot the DLL leaves untouched keeps
         /// UNDEFINED.
         /// </summary>
-        private int[] RButtonAdapterBinding = new int[4];
+        private int[] RButtonAdapterBinding = new int[MAXADAPTER];
         /// <summary>
         /// Keeps RBQUANTITY_MAX when the DLL reports zero adapters, because the setter is then
         /// never run.
