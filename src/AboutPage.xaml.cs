@@ -26,8 +26,8 @@ namespace Dragon
 
             for (int i = 0; i < CulturesHelper.SupportedCultures.Count; i++)
             {
-                if (string.Compare(Dragon.Properties.Settings.Default.DefaultCulture.NativeName.ToString(), 
-                        CulturesHelper.SupportedCultures[i].NativeName.ToString(), true) == 0)
+                if (string.Compare(Dragon.Properties.Settings.Default.DefaultCulture.NativeName, 
+                        CulturesHelper.SupportedCultures[i].NativeName, true) == 0)
                 {
                     cbBoxLanguage.Text = CulturesHelper.SupportedCultures[i].DisplayLanName;
                     break;
@@ -148,8 +148,6 @@ namespace Dragon
                 using (Stream responseStream = response.GetResponseStream())
                 using (FileStream fs = new FileStream(Constants.DBdownloadedFile, FileMode.Create))
                 {
-                    StreamReader reader = new StreamReader(responseStream);
-
                     byte[] buffer = new byte[2048];
                     int ReadCount = responseStream.Read(buffer, 0, buffer.Length);
                     while (ReadCount > 0)

@@ -485,9 +485,7 @@ namespace Dragon
                     {
                         API_GetProcessNameByRule(j, ProcessName, ProcessPath);
 
-                        if (CreateProcessItem(j, ProcessName.ToString(), ProcessPath.ToString()))
-                        {
-                        }
+                        CreateProcessItem(j, ProcessName.ToString(), ProcessPath.ToString());
 
                     }
                     else
@@ -1006,8 +1004,6 @@ namespace Dragon
 
         private void GetActiveWindow()
         {
-            StringBuilder Buff = new StringBuilder(256);
-
             uint nCurWindowProcId = 0;
             // A handle with no window gives process id 0, handled below.
             GetWindowThreadProcessId(GetForegroundWindow(), out nCurWindowProcId);
@@ -1023,7 +1019,7 @@ namespace Dragon
             try
             {
                 process = Process.GetProcessById((int)nCurWindowProcId);
-                ActiveProcessName = process.ProcessName.ToString() + ".exe";
+                ActiveProcessName = process.ProcessName + ".exe";
             }
             catch (Exception)
             {
@@ -1043,10 +1039,9 @@ namespace Dragon
             }
             else if (string.Compare(ActiveProcessName, "ApplicationFrameHost.exe") == 0)
             {
-                string pId = nCurWindowProcId.ToString();
-                string path = process.MainModule.FileName.ToString();
+                string path = process.MainModule.FileName;
                 
-                if (process.MainWindowTitle.ToString().Contains("Microsoft Edge"))
+                if (process.MainWindowTitle.Contains("Microsoft Edge"))
                 {
                     ActiveProcessName = "MicrosoftEdgeCP.exe";
                 }

@@ -443,8 +443,8 @@ namespace Dragon
             psDownload.ProgressText = string.Format("{0} KBytes", _nDownload / 1024);
             psUpload.ProgressText = string.Format("{0} KBytes", _nUpload / 1024);
 
-            psDownload.CurrentValue = (double)(_nDownload / 1024);
-            psUpload.CurrentValue = (double)(_nUpload / 1024);
+            psDownload.CurrentValue = _nDownload / 1024;
+            psUpload.CurrentValue = _nUpload / 1024;
         }
         /// <summary>
         /// Limits coming from the library are in bytes and are shown in KB. A limit of 0 means no
@@ -481,12 +481,10 @@ namespace Dragon
             {
                 if(_isWifi == true)
                 {
-                    BrushConverter converter = new BrushConverter();
                     imgRSGroup.Source = new BitmapImage(new Uri("image/SP_CF_Wifi_1.png", UriKind.Relative));
                 }
                 else
                 {
-                    BrushConverter converter = new BrushConverter();
                     switch (_nUIAdapterIdx)
                     {
                         case 0:
@@ -863,7 +861,7 @@ namespace Dragon
                 else
                 {
                     grProcessItem.Opacity = 0.2;
-                    recProcessItem.Fill = (Brush)Brushes.Black;
+                    recProcessItem.Fill = Brushes.Black;
                     recProcessItem.Opacity = 0.3;
                     API_SetRuleBlocked(psrRule, true);
                     imgBlock.Source = new BitmapImage(new Uri("image/block.png", UriKind.Relative));

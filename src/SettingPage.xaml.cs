@@ -96,7 +96,6 @@ namespace Dragon
                     new Action(
                         delegate()
                         {
-                            strBuilder.ToString();
                             // "EMPTY" is the text the driver returns when it has no message.
                             // Nothing is added in that case.
                             if (String.Compare(strBuilder.ToString(), "EMPTY") != 0)

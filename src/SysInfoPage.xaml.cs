@@ -203,7 +203,6 @@ namespace Dragon
             StringBuilder strIPAddr = new StringBuilder(UNDEFINED);
             StringBuilder strMACAddr = new StringBuilder(UNDEFINED);
             Int64 strSpeed = 0;
-            StringBuilder strSpeedWide = new StringBuilder(UNDEFINED);
             StringBuilder strLinkState = new StringBuilder(UNDEFINED);
             StringBuilder strDescription = new StringBuilder(UNDEFINED);
             int adapterType = 0;

@@ -250,7 +250,7 @@ namespace Dragon
             {
                 // TotalVisibleMemorySize is in kilobytes, unlike the byte total from
                 // QueryMemoryInfo.
-                return (string)oMObject.Properties["TotalVisibleMemorySize"].Value.ToString();
+                return oMObject.Properties["TotalVisibleMemorySize"].Value.ToString();
             }
 
             return "0";
@@ -287,7 +287,7 @@ namespace Dragon
             ManagementClass oMClass = new ManagementClass("Win32_OperatingSystem");
             foreach (ManagementObject oMObject in oMClass.GetInstances())
             {
-                return (string)oMObject.Properties["Caption"].Value.ToString();
+                return oMObject.Properties["Caption"].Value.ToString();
             }
 
             return "Unknown";
@@ -335,9 +335,8 @@ namespace Dragon
                     nMAXUP = Convert.ToInt32(nTMaxUP);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string strTemp = "The file could not be read:"+ e.Message;
                 nMAXDN = 0;
                 nMAXUP = 0;
             }

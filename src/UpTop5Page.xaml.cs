@@ -95,37 +95,37 @@ namespace Dragon
 
             pieSegments.Add(new PieSegment()
             {
-                Color = System.Windows.Media.Color.FromArgb((Byte)255, (byte)65, (byte)217, (byte)134),
+                Color = System.Windows.Media.Color.FromArgb(255, 65, 217, 134),
                 Value = maxProcess[0].nSize,
                 Name = maxProcess[0].strProcessName
             });
             pieSegments.Add(new PieSegment()
             {
-                Color = System.Windows.Media.Color.FromArgb((Byte)255, (byte)54, (byte)179, (byte)179),
+                Color = System.Windows.Media.Color.FromArgb(255, 54, 179, 179),
                 Value = maxProcess[1].nSize,
                 Name = maxProcess[1].strProcessName
             });
             pieSegments.Add(new PieSegment()
             {
-                Color = System.Windows.Media.Color.FromArgb((Byte)255, (byte)51, (byte)142, (byte)161),
+                Color = System.Windows.Media.Color.FromArgb(255, 51, 142, 161),
                 Value = maxProcess[2].nSize,
                 Name = maxProcess[2].strProcessName
             });
             pieSegments.Add(new PieSegment()
             {
-                Color = System.Windows.Media.Color.FromArgb((Byte)255, (byte)42, (byte)116, (byte)153),
+                Color = System.Windows.Media.Color.FromArgb(255, 42, 116, 153),
                 Value = maxProcess[3].nSize,
                 Name = maxProcess[3].strProcessName
             });
             pieSegments.Add(new PieSegment()
             {
-                Color = System.Windows.Media.Color.FromArgb((Byte)255, (byte)40, (byte)99, (byte)158),
+                Color = System.Windows.Media.Color.FromArgb(255, 40, 99, 158),
                 Value = maxProcess[4].nSize,
                 Name = maxProcess[4].strProcessName
             });
             pieSegments.Add(new PieSegment()
             {
-                Color = System.Windows.Media.Color.FromArgb((Byte)255, (byte)79, (byte)76, (byte)168),
+                Color = System.Windows.Media.Color.FromArgb(255, 79, 76, 168),
                 Value = maxProcess[5].nSize,
                 Name = maxProcess[5].strProcessName
             });

@@ -320,7 +320,6 @@ namespace Dragon
                         using (RegistryKey subkey = registryKey.OpenSubKey(subKeyName))
                         {
                             program.DisplayName = (subkey.GetValue("DisplayName") == null) ? string.Empty : subkey.GetValue("DisplayName").ToString();            //get each service's DisplayName                            
-                            string DisplayIcon = (subkey.GetValue("DisplayIcon") == null) ? string.Empty : subkey.GetValue("DisplayIcon").ToString();               //get each service's DisplayIcon (有存放圖示路徑的都在這)
                             program.FilePath = GetFilePath(subkey, program.DisplayName);
                             program.icon = GetIconToBytes(subkey, program.DisplayName);
                         }
@@ -490,7 +489,7 @@ namespace Dragon
                     }
                     else if (Path.GetExtension(DisplayIcon) == ".ico")
                     {
-                        System.Drawing.Icon tmp_icon = new System.Drawing.Icon(DisplayIcon); ;
+                        System.Drawing.Icon tmp_icon = new System.Drawing.Icon(DisplayIcon);
                         return ImageToByte(tmp_icon.ToBitmap());
                     }
                 }
@@ -506,7 +505,7 @@ namespace Dragon
                     }
                     else if (Path.GetExtension(InstallLocation + DisplayIcon) == ".ico")
                     {
-                        System.Drawing.Icon tmp_icon = new System.Drawing.Icon(InstallLocation + DisplayIcon); ;
+                        System.Drawing.Icon tmp_icon = new System.Drawing.Icon(InstallLocation + DisplayIcon);
                         return ImageToByte(tmp_icon.ToBitmap());
                     }
                 }
